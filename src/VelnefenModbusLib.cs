@@ -395,22 +395,22 @@ namespace MODBUS_2AI
         {
             int result = 0;
 
-            if (deviceAddr != msgBuf[0] || (msgLen < 4))
+            if (deviceAddr != msgBuf[6] || (msgLen < 8))
             {
                 return 1;  /* can't receive the incorrect format */
             }
 
-            if (msgBuf[1] > 0x80)
+            if (msgBuf[7] > 0x80)
             {
                 return 2;
             }
 
-            if (msgBuf[1] == 40)
+            if (msgBuf[7] == 40)
             {
                 return 0;
             }
 
-            if (msgBuf[1] > 4)
+            if (msgBuf[7] > 4)
             {
                 return 4;
             }

@@ -10,7 +10,6 @@
 using System;
 using System.Threading;
 using System.IO.Ports;
-using System.Windows.Forms;
 
 namespace MODBUS_2AI
 {
