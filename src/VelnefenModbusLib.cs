@@ -498,7 +498,7 @@ namespace MODBUS_2AI
                     if (msgBuf[7] == 3)
                         mMDTCP_EventCallback(0x03, returnBuff, byteLen);
                     else
-                        mMDTCP_EventCallback(0x04, returnBuff, byteLen);
+                        mMDTCP_EventCallback(msgBuf[7], returnBuff, byteLen);
 
                     break;
 

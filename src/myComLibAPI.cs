@@ -29,6 +29,11 @@ namespace MODBUS_2AI
         /// to decide that a reply has ended.
         /// </summary>
         private uint sRxOverCnt = 0;
+        /// <summary>
+        /// Held while a chunk is stored and while the polling thread takes the reply out, so no
+        /// chunk lands between reading nowRxLen and resetting it.
+        /// </summary>
+        private object mRxLock = new object();
 
         private struct _UserComRxRegs
         {
@@ -316,11 +321,18 @@ namespace MODBUS_2AI
                 {
                     // Copying to an exact-length array lets the handler keep the bytes after the
                     // shared buffer is reused. Resetting rxStep and nowRxLen before the event is
-                    // raised makes the next chunk start a new reply.
-                    byte[] rxBuf = new byte[eRxLen];
-                    Array.Copy(mUserComRxRegs.nowRxBuffer, 0, rxBuf, 0, eRxLen);
-                    mUserComRxRegs.rxStep = 0;
-                    mUserComRxRegs.nowRxLen = 0;
+                    // raised makes the next chunk start a new reply; the flag is cleared before
+                    // that, so it cannot stop the thread that the next reply starts.
+                    byte[] rxBuf;
+                    lock (mRxLock)
+                    {
+                        eRxLen = mUserComRxRegs.nowRxLen;
+                        rxBuf = new byte[eRxLen];
+                        Array.Copy(mUserComRxRegs.nowRxBuffer, 0, rxBuf, 0, eRxLen);
+                        mUserComRxRegs.rxThreadOn = false;
+                        mUserComRxRegs.rxStep = 0;
+                        mUserComRxRegs.nowRxLen = 0;
+                    }
 
                      // The event is raised on this polling thread, not the UI thread, so Windows
                      // Forms handlers must marshal before touching controls; it is raised without
@@ -329,7 +341,7 @@ namespace MODBUS_2AI
                      Console.WriteLine(mComDevice.deviceType + "_RX:" + MyUtil.byteArray_HexStr(rxBuf, eRxLen));
                     // The thread ends after one reply, and the next reply's first chunk starts a
                     // new one.
-                    mUserComRxRegs.rxThreadOn = false;
+                    break;
               }
 
             }
@@ -363,20 +375,23 @@ namespace MODBUS_2AI
                         sRxOverCnt = 0;
                         // For the first chunk of a reply, store it at the start of the buffer and
                         // start the polling thread.
-                        if (mUserComRxRegs.rxStep == 0)
+                        lock (mRxLock)
                         {
-                            mUserComRxRegs.rxStep = 1;
-                            mUserComRxRegs.nowRxLen = nowLen;
-                            Array.Copy(nowBuf, mUserComRxRegs.nowRxBuffer, nowLen);
-                            ThreadUartStart();
-                        }
-                        else
-                        {
-                            // Later chunks are appended after nowRxLen. If the total would pass
-                            // 1024 bytes, the copy throws, and the catch below logs it and drops
-                            // that chunk.
-                            Array.Copy(nowBuf, 0, mUserComRxRegs.nowRxBuffer, mUserComRxRegs.nowRxLen, nowLen);
-                            mUserComRxRegs.nowRxLen += nowLen;
+                            if (mUserComRxRegs.rxStep == 0)
+                            {
+                                mUserComRxRegs.rxStep = 1;
+                                mUserComRxRegs.nowRxLen = nowLen;
+                                Array.Copy(nowBuf, mUserComRxRegs.nowRxBuffer, nowLen);
+                                ThreadUartStart();
+                            }
+                            else
+                            {
+                                // Later chunks are appended after nowRxLen. If the total would pass
+                                // 1024 bytes, the copy throws, and the catch below logs it and drops
+                                // that chunk.
+                                Array.Copy(nowBuf, 0, mUserComRxRegs.nowRxBuffer, mUserComRxRegs.nowRxLen, nowLen);
+                                mUserComRxRegs.nowRxLen += nowLen;
+                            }
                         }
                     }
                 }

@@ -134,13 +134,14 @@ namespace MODBUS_2AI.Tests
             var events = TcpEvents(new VelnefenModbusLib(0x11, 0x0102),
                 "01 02 00 00 00 04 11 02 01 05", "01 02 00 00 00 09 11 03 06 02 2B 00 00 00 64",
                 "01 02 00 00 00 06 11 06 00 01 00 03", "01 02 00 00 00 0A 11 03 06 02 2B 00 00 00 64",
-                "01 02 00 00 00 09 12 03 06 02 2B 00 00 00 64");
-            Assert.Equal(3, events.Count);
+                "01 02 00 00 00 09 12 03 06 02 2B 00 00 00 64", "01 02 00 00 00 05 11 28 02 00 64");
+            Assert.Equal(4, events.Count);
             Assert.Equal((byte)2, events[0].cmd);
             Assert.Equal(new byte[] { 1, 0, 1, 0, 0, 0, 0, 0 }, events[0].msg);
             Assert.Equal((byte)3, events[1].cmd);
             Assert.Equal(Hex("02 2B 00 00 00 64"), events[1].msg);
             Assert.Equal((6, (byte[])null, 0), (events[2].cmd, events[2].msg, events[2].len));
+            Assert.Equal((byte)40, events[3].cmd);
         }
     }
 }

@@ -82,6 +82,32 @@ namespace MODBUS_2AI.Tests
         }
 
         [Fact]
+        public void ReplyArrivingWhileTheHandlerRunsIsStillDelivered()
+        {
+            var events = new List<byte[]>();
+            var first = new ManualResetEventSlim();
+            var second = new ManualResetEventSlim();
+            var sentAgain = new ManualResetEventSlim();
+            mCom.ComRxMsg_EventCallback += (deviceType, msg) =>
+            {
+                events.Add(msg);
+                if (events.Count == 1) { first.Set(); sentAgain.Wait(2000); } else second.Set();
+            };
+            mCom.setComRxEndTimeThr(1200);
+            Assert.True(mCom.myComLipAPI_OpenCom());
+
+            byte[] reply = Hex("11 03 06 02 2B 00 00 00 64 C8 BA");
+            mOtherEnd.Write(reply, 0, reply.Length);
+            Assert.True(first.Wait(2000));
+            mOtherEnd.Write(reply, 0, reply.Length);
+            // the first handler returns while the second reply's 100 ms silence limit is still running
+            Thread.Sleep(40);
+            sentAgain.Set();
+            Assert.True(second.Wait(2000));
+            Assert.Equal(reply, events[1]);
+        }
+
+        [Fact]
         public void OpenFailsOnBadSettingsOrAMissingPort()
         {
             Assert.False(new myComLibAPI(Device("none", "1")).myComLipAPI_OpenCom());
