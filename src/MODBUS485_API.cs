@@ -167,13 +167,13 @@ namespace MODBUS_2AI
             stu = (byte)(stu << 4);
 
             if (chl >= 'A' && chl <= 'F')
-                stu = (byte)(stu + (char)(chl - 'A' + 10));
+                stu = (byte)(stu + (chl - 'A' + 10));
             else if (chl >= '0' && chl <= '9')
-                stu = (byte)(stu + (char)(chl - '0'));
+                stu = (byte)(stu + (chl - '0'));
             else
             {
                 if (chl >= 'a' && chl <= 'f')
-                    stu = (byte)(stu + (char)(chl - 'a' + 10));
+                    stu = (byte)(stu + (chl - 'a' + 10));
                 else
                     stu = 0;
             }

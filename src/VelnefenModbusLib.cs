@@ -114,7 +114,7 @@ namespace MODBUS_2AI
 
                     for (int i = 0; i < msgLen; i++)
                     {
-                        buf[pos++] = (byte)(msgBuf[i]);
+                        buf[pos++] = msgBuf[i];
                     }
                     break;
 
@@ -133,7 +133,7 @@ namespace MODBUS_2AI
 
                     for (int i = 0; i < (msgLen << 1); i++)
                     {
-                        buf[pos++] = (byte)(msgBuf[i]);
+                        buf[pos++] = msgBuf[i];
                     }
                     break;
             }
@@ -259,7 +259,7 @@ namespace MODBUS_2AI
 
                     for (int i = 0; i < msgLen; i++)
                     {
-                        buf[(pos++) + 7] = (byte)(msgBuf[i]);
+                        buf[(pos++) + 7] = msgBuf[i];
                     }
                     break;
 
@@ -282,7 +282,7 @@ namespace MODBUS_2AI
 
                     for (int i = 0; i < (msgLen << 1); i++)
                     {
-                        buf[(pos++) + 7] = (byte)(msgBuf[i]);
+                        buf[(pos++) + 7] = msgBuf[i];
                     }
                     break;
             }
