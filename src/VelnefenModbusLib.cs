@@ -421,7 +421,7 @@ namespace MODBUS_2AI
         public void decodeModbusTcpMsg(byte[] msgBuf, int msgLen)
         {
             int i;
-            byte tempAddr;
+            byte byteCount;
             int tempLen;
             int byteLen;
             byte[] returnBuff;
@@ -439,18 +439,18 @@ namespace MODBUS_2AI
                     if (msgLen < 9)
                         return;
 
-                    tempAddr = msgBuf[8];
+                    byteCount = msgBuf[8];
                     tempLen = msgBuf[4];
                     tempLen = (tempLen << 8) + msgBuf[5];
-                    if (tempLen != (3 + tempAddr))
+                    if (tempLen != (3 + byteCount))
                         return;
-                    if ((9 + tempAddr) > msgLen)
+                    if ((9 + byteCount) > msgLen)
                         return;
 
-                    byteLen = tempAddr * 8;
+                    byteLen = byteCount * 8;
                     returnBuff = new byte[byteLen];
                     int j = 0;
-                    for (i = 0; i < tempAddr; i++)
+                    for (i = 0; i < byteCount; i++)
                     {
                         int temp = 0x01;
                         int tempByte = msgBuf[9 + i];
@@ -482,10 +482,10 @@ namespace MODBUS_2AI
                 case 4:
                 case 40:  /* Read Word Ack */
                     if (msgLen < 9) return;
-                    tempAddr = msgBuf[8];
+                    byteCount = msgBuf[8];
                     tempLen = msgBuf[4];
                     tempLen = (tempLen << 8) + msgBuf[5];
-                    byteLen = tempAddr;
+                    byteLen = byteCount;
                     if (tempLen != (3 + byteLen)) return;
                     if ((9 + byteLen) > msgLen) return;
 
