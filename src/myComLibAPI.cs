@@ -23,7 +23,7 @@ namespace MODBUS_2AI
         private Thread mUserTimerUartThread;
         //串口相关变量
         private SerialPort mUserCom = new SerialPort();
-        private PerformanceTimer timerXx = new PerformanceTimer();
+        private PerformanceTimer mPerformanceTimer = new PerformanceTimer();
         /// <summary>
         /// Number of 5 ms polling ticks since the last chunk arrived; compared against maxWaitTime
         /// to decide that a reply has ended.
@@ -229,7 +229,7 @@ namespace MODBUS_2AI
             // Clearing the flag ends the polling thread, and any bytes it was still gathering are
             // dropped rather than delivered.
             mUserComRxRegs.rxThreadOn = false;
-            timerXx.Stop();
+            mPerformanceTimer.Stop();
             mUserComRxRegs.rxStep = 0;          //终止接收
             //关闭端口
             if (mUserCom.IsOpen)
