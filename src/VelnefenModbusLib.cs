@@ -495,10 +495,7 @@ namespace MODBUS_2AI
                         returnBuff[i] = msgBuf[9 + i];
                     }
 
-                    if (msgBuf[7] == 3)
-                        mMDTCP_EventCallback(0x03, returnBuff, byteLen);
-                    else
-                        mMDTCP_EventCallback(msgBuf[7], returnBuff, byteLen);
+                    mMDTCP_EventCallback(msgBuf[7], returnBuff, byteLen);
 
                     break;
 
